@@ -152,6 +152,13 @@ namespace JubenToWordConverter
             // missing.
             string jsonStr = System.IO.File.ReadAllText("sbt.txt");
             Console.Write(jsonStr);
+            // Converts the script with the template beside the program and writes Juben.docx to
+            // the working directory.
+            Juben juben = Juben.getFromJsonStr(jsonStr);
+            string templateName = System.IO.Path.Combine(AppContext.BaseDirectory, "JubenTemplate.docx");
+            DocumentGenerationInfo generationInfo = GetDocumentGenerationInfo("Juben", "1.0", juben, templateName, false);
+            JubenToWordConverter converter = new JubenToWordConverter(generationInfo);
+            WriteOutputToFile("Juben.docx", templateName, converter.GenerateDocument());
             Console.WriteLine("Press any key to exit ...");
             Console.ReadKey();
         }
@@ -171,6 +178,8 @@ namespace JubenToWordConverter
         }
         private static void WriteOutputToFile(string fileName, string templateName, byte[] fileContents)
         {
+            System.IO.File.WriteAllBytes(fileName, fileContents);
+            Console.WriteLine(string.Format("Created {0} from template {1}", fileName, templateName));
         }
         
     }
@@ -533,16 +542,16 @@ namespace JubenToWordConverter
                     openXmlElementDataContext.Element.Remove();
                     break;
                 case PlaceholderParamSummary:
-                    // Unlike the note and scene cases, Summary.Params is not checked for null, so
-                    // a summary without params throws here.
-                    foreach (Param param in (openXmlElementDataContext.DataContext as Summary).Params)
-                    {
-                        var childDataContext =
-                            new OpenXmlElementDataContext();
-                        childDataContext.Element = openXmlElementDataContext.Element;
-                        childDataContext.DataContext = param;
-                        CloneElementAndSetContentInPlaceholders(childDataContext);
-                    }
+                    // A summary without params just drops its template row.
+                    if ((openXmlElementDataContext.DataContext as Summary).Params != null)
+                        foreach (Param param in (openXmlElementDataContext.DataContext as Summary).Params)
+                        {
+                            var childDataContext =
+                                new OpenXmlElementDataContext();
+                            childDataContext.Element = openXmlElementDataContext.Element;
+                            childDataContext.DataContext = param;
+                            CloneElementAndSetContentInPlaceholders(childDataContext);
+                        }
                     openXmlElementDataContext.Element.Remove();
                     break;
                 case PlaceholderParamNote:
