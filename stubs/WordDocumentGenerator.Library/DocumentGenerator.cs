@@ -56,7 +56,7 @@ namespace WordDocumentGenerator.Library
             var sdtElement = openXmlElementDataContext.Element as SdtElement;
             if (sdtElement != null)
             {
-                GetTagValue(sdtElement, out string tag, out string fieldValue);
+                GetTagValue(sdtElement, out string tag, out _);
                 if (tag != null && placeHolderTagToType.TryGetValue(tag, out PlaceHolderType type))
                 {
                     switch (type)
