@@ -88,9 +88,9 @@ namespace JubenToWordConverter
         public static Juben getFromJsonStr(string jsonStr)
         {
             Juben o = JsonConvert.DeserializeObject<Juben>(jsonStr);
-            // This prints the type name only, since Juben does not override ToString. It throws if
-            // the JSON is the literal null.
-            Console.WriteLine(o.ToString());
+            // This prints the type name only, since Juben does not override ToString, and an empty
+            // line if the JSON is the literal null.
+            Console.WriteLine(o?.ToString());
             return o;
         }
 
