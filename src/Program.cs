@@ -627,8 +627,8 @@ namespace JubenToWordConverter
 
                     break;
                    case PlaceholderJubenActors:
-                    var juberActors = openXmlElementDataContext.Element.Elements();
-                    foreach (OpenXmlElement childOpenXmlElement in juberActors)
+                    var jubenActors = openXmlElementDataContext.Element.Elements();
+                    foreach (OpenXmlElement childOpenXmlElement in jubenActors)
                     {
                         var childDataContext = new OpenXmlElementDataContext();
                         childDataContext.Element = childOpenXmlElement;
