@@ -324,8 +324,8 @@ namespace JubenToWordConverter
                 case PlaceholderCoverName:
                     // The cast assumes the enclosing container set the matching type. A tag placed
                     // under the wrong container gives a null cast and throws.
-                    replaceWith = (openXmlElementDataContext.DataContext as Cover).Name; ;
-                    placeHolderContentValue = (openXmlElementDataContext.DataContext as Cover).Name; ;
+                    replaceWith = (openXmlElementDataContext.DataContext as Cover).Name;
+                    placeHolderContentValue = (openXmlElementDataContext.DataContext as Cover).Name;
 
                     break;
                 case PlaceholderCoverAuthor:
@@ -595,8 +595,6 @@ namespace JubenToWordConverter
             string tag = string.Empty, fieldValue = string.Empty;
 
             GetTagValue(openXmlElementDataContext.Element as SdtElement, out tag, out fieldValue);
-
-            string replaceWith = string.Empty;
 
             switch (tag)
             {
